@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using System.Reflection;
 using System.Resources;
 using ZallaFen;
+using ExceptionHandling;
 using Microsoft.Win32;
 using DevExpress.XtraEditors;
 

@@ -13,6 +13,7 @@ using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views.Base;
 
 using ZallaFen;
+using ExceptionHandling;
 
 namespace VelviDor
 {
@@ -252,6 +253,8 @@ namespace VelviDor
             }
             finally
             {
+                // Accepted rows are only marked by Delete, so Index keeps addressing dtRecords.
+                this.dtRecords.AcceptChanges();
                 if (fh != null)
                 {
                     fh.Close();

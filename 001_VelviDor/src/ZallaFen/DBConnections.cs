@@ -4,7 +4,7 @@ using ExceptionHandling;
 
 namespace ZallaFen
 {
-	using SDDBConnection = DBConnection.SDDBConnection;
+	using SDDBConnection = DBConnection.LanleFen;
 
 	public class DbConnections
 	{
@@ -38,6 +38,11 @@ namespace ZallaFen
 		bool mbUseTCPIP;
 
 		string mPath = "";
+
+		/// <summary>
+		/// Gegebener Connection-String, leer: aus den Einstellungen erzeugen
+		/// </summary>
+		string mConnectionString = "";
 
 		/// <summary>
 		/// Interne Tabellenvariable
@@ -90,6 +95,7 @@ namespace ZallaFen
 			mSQLPort = ps.GetValue("SQLPort", "").ToString();
 			mQuery = ps.GetValue("SQLQuery", "").ToString();
 			mbUseTCPIP = DataHandler.CBoolean(ps.GetValue("UseTCPIP", ""));
+			mConnectionString = ps.GetValue("ConnectionString", "");
 		}
 
 		public DbConnections(ConnectionType cType, string sPathOrDataBase)
@@ -128,6 +134,10 @@ namespace ZallaFen
 			get
 			{
 				string sRet ="";
+				if (mConnectionString != "")
+				{
+					return mConnectionString;
+				}
 				switch (mType)
 				{
 					case ConnectionType.enuTypeAccess97To2003:
@@ -147,28 +157,20 @@ namespace ZallaFen
 					case ConnectionType.enuTypeMSSQLServer:
 						if (mbUseWindowsAuthentication)
 						{
-							sRet = SDDBConnection.GetConnectionString(SDDBConnection.DBConnectionType.enuSQLDataBase, 
-								DataHandler.SupportedDatabases.MSSQLServer, 
-								mServerName, 
+							sRet = SDDBConnection.GetConnectionString(SDDBConnection.DBConnectionType.ConnectionTypeSQLNative, 
+								DataHandler.SupportedDatabases.SQLServer, 
+								(mSQLPort != "" ? mServerName + "," + mSQLPort : mServerName), 
 								mPath);
 
-							if (mSQLPort != "")
-							{
-								sRet = sRet + "," + mSQLPort;
-							}
 						}
 						else
 						{
-							sRet = SDDBConnection.GetConnectionString(SDDBConnection.DBConnectionType.enuSQLDataBase, 
-								DataHandler.SupportedDatabases.MSSQLServer, 
-								mServerName, 
+							sRet = SDDBConnection.GetConnectionString(SDDBConnection.DBConnectionType.ConnectionTypeSQLNative, 
+								DataHandler.SupportedDatabases.SQLServer, 
+								(mSQLPort != "" ? mServerName + "," + mSQLPort : mServerName), 
 								mPath,
 								mUser,
 								mPassword);
-							if (mSQLPort != "")
-							{
-								sRet = sRet + "," + mSQLPort;
-							}
 							if (mbUseTCPIP) //per IP lesen
 							{
 								sRet += ";Network Library=DBMSSOCN";
@@ -212,8 +214,8 @@ namespace ZallaFen
 						sRet += ";IMEX=1\"";
 						break;
 					case ConnectionType.enuTypeMySQL:
-						sRet = SDDBConnection.GetConnectionString(SDDBConnection.DBConnectionType.enuMySqlDataBase, 
-							DataHandler.SupportedDatabases.MySQLMariaDb, mServerName,
+						sRet = SDDBConnection.GetConnectionString(SDDBConnection.DBConnectionType.ConnectionTypeMySQL, 
+							DataHandler.SupportedDatabases.MySQL, mServerName,
 							mPath, mUser, mPassword, mSQLPort);
 						break;
 				}
@@ -259,20 +261,20 @@ namespace ZallaFen
 
 			get
 			{
-				SDDBConnection.DBConnectionType conRet = SDDBConnection.DBConnectionType.enuUnknown;
+				SDDBConnection.DBConnectionType conRet = SDDBConnection.DBConnectionType.ConnectionTypeNone;
 				switch (mType)
 				{
 					case ConnectionType.enuTypeAccess97To2003:
 					case ConnectionType.enuTypeAccess2007:
 					case ConnectionType.enuTypeExcel97To2003:
 					case ConnectionType.enuTypeExcel2007:
-						conRet = SDDBConnection.DBConnectionType.enuOLEDataBase;
+						conRet = SDDBConnection.DBConnectionType.ConnectionTypeOLEDB;
 						break;
 					case ConnectionType.enuTypeMSSQLServer:
-						conRet = SDDBConnection.DBConnectionType.enuSQLDataBase;
+						conRet = SDDBConnection.DBConnectionType.ConnectionTypeSQLNative;
 						break;
 					case ConnectionType.enuTypeMySQL:
-						conRet = SDDBConnection.DBConnectionType.enuMySqlDataBase;
+						conRet = SDDBConnection.DBConnectionType.ConnectionTypeMySQL;
 						break;
 				}
 				return conRet;

@@ -39,6 +39,18 @@ namespace ZallaFen
 		#region "IMethods"
 
 		/// <summary>
+		/// The key that CryptoAPI derives for CryptDeriveKey("RC2","SHA1",128): the first 16 bytes
+		/// of SHA-1 over the password (salt and iterations don't enter), so files written on Windows decrypt
+		/// </summary>
+		private byte[] DeriveKey()
+		{
+			byte[] Hash = SHA1.Create().ComputeHash(Encoding.UTF8.GetBytes(Password));
+			byte[] Key = new byte[16];
+			Array.Copy(Hash, Key, Key.Length);
+			return Key;
+		}
+
+		/// <summary>
 		/// Encrypts a text und gives it back
 		/// </summary>
 		/// <param name="Text">Encrypts a text with pw, salt,etc</param>
@@ -47,10 +59,7 @@ namespace ZallaFen
 		{
 			try
 			{
-				PasswordDeriveBytes PasswordDerive = new PasswordDeriveBytes(Password, mSalt);
-
-
-				byte[] Key 	= PasswordDerive.CryptDeriveKey("RC2","SHA1",128,mSalt);
+				byte[] Key 	= DeriveKey();
 				byte[] Input= Encoding.UTF8.GetBytes(Text);
 
 		
@@ -92,8 +101,7 @@ namespace ZallaFen
 		{
 			try
 			{
-				PasswordDeriveBytes PasswordDerive = new PasswordDeriveBytes(Password, mSalt);
-				byte[] Key 	= PasswordDerive.CryptDeriveKey("RC2","SHA1",128,mSalt);
+				byte[] Key 	= DeriveKey();
 				byte[] Input= Convert.FromBase64String(Text);
 
 	

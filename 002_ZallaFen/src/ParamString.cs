@@ -34,12 +34,11 @@ namespace ZallaFen
 		}
 		public void SetValue(string sName, object value)
 		{
-			KeyValuePair<string, string> item = new KeyValuePair<string, string>(sName, DataHandler.CString(value));
 			int iNo = this.IndexOf(sName);
 			if (iNo == -1)
-				this.mlstParams.Add(item);
+				this.mlstParams.Add(new KeyValuePair<string, string>(sName, DataHandler.CString(value)));
 			else
-				this.mlstParams[iNo] = item;
+				this.mlstParams[iNo] = new KeyValuePair<string, string>(this.mlstParams[iNo].Key, DataHandler.CString(value));
 		}
 		public override string ToString()
 		{

@@ -18,6 +18,18 @@ namespace VelviDor
         [STAThread]
         public static void Main(string[] args)
         {
+            // Started through a path with backslashes (as DataAnalyzer starts it), Mono looks for the program's
+            // assemblies in the folder above the program's; they are loaded from the program's folder instead.
+            AppDomain.CurrentDomain.AssemblyResolve += (s, e) =>
+            {
+                string sFile = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), new AssemblyName(e.Name).Name + ".dll");
+                return File.Exists(sFile) ? Assembly.LoadFrom(sFile) : null;
+            };
+            Start(args);
+        }
+
+        private static void Start(string[] args)
+        {
             AppSettings.AppPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             AppSettings.ConnectionsPath = AppSettings.AppPath + "\\Connections.dat";
             AppSettings.RegistryPath = "VelviDor";

@@ -34,7 +34,9 @@ namespace VelviDor.Tests
                     string arg = cmdline.FirstOrDefault(a => a.StartsWith("ConfigFile="));
                     if (arg != null && cmdline.Any(a => a.EndsWith("VelviDor.exe")))
                     {
-                        Process.GetProcessById(int.Parse(Path.GetFileName(proc))).Kill();
+                        Process started = Process.GetProcessById(int.Parse(Path.GetFileName(proc)));
+                        started.Kill();
+                        started.WaitForExit();
                         return arg.Substring("ConfigFile=".Length);
                     }
                 }

@@ -161,7 +161,6 @@ namespace ZallaFen
 								DataHandler.SupportedDatabases.SQLServer, 
 								(mSQLPort != "" ? mServerName + "," + mSQLPort : mServerName), 
 								mPath);
-
 						}
 						else
 						{

@@ -56,7 +56,6 @@ namespace DevExpress.XtraPivotGrid
 		private readonly List<PivotGridField> mFields = new List<PivotGridField>();
 
 		internal PivotGridFieldCollection(PivotGridControl owner) { mOwner = owner; }
-		public int Count { get { return mFields.Count; } }
 		public PivotGridField this[string name] { get { return mFields.FirstOrDefault(f => f.Name == name); } }
 		public void Add(PivotGridField field)
 		{
@@ -190,7 +189,7 @@ namespace DevExpress.XtraPivotGrid
 		}
 
 		/// <summary>Puts a field, with its group, at a place in an area.</summary>
-		public void SetFieldArea(PivotGridField field, PivotArea area, int areaIndex)
+		private void SetFieldArea(PivotGridField field, PivotArea area, int areaIndex)
 		{
 			foreach (PivotGridField member in field.Group != null ? field.Group.Fields : new[] { field })
 			{

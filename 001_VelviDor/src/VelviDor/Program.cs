@@ -43,14 +43,15 @@ namespace VelviDor
             clsSettings.StoreVersionInRegistry();
             clsSettings.StoreApplicationPathInRegistry();
 
-            Form frmStart = new frmMain(clsSettings);
+            string sConfigFile = null;
             foreach (string sArg in args)
             {
                 if (sArg.StartsWith("ConfigFile=", StringComparison.OrdinalIgnoreCase))
                 {
-                    frmStart = OpenConfigFile(clsSettings, sArg.Substring("ConfigFile=".Length).Trim('"'));
+                    sConfigFile = sArg.Substring("ConfigFile=".Length).Trim('"');
                 }
             }
+            Form frmStart = sConfigFile == null ? new frmMain(clsSettings) : OpenConfigFile(clsSettings, sConfigFile);
             if (frmStart != null)
             {
                 Application.Run(frmStart);

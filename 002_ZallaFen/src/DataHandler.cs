@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace ZallaFen
 {
@@ -27,7 +28,7 @@ namespace ZallaFen
 		}
 		public static double CDouble(object value)
 		{
-			try { return Convert.ToDouble(value); }
+			try { return Convert.ToDouble(value, CultureInfo.InvariantCulture); }
 			catch { return 0; }
 		}
 		public static DateTime CDate(object value)

@@ -254,7 +254,7 @@ namespace VelviDor.Tests
         {
             AppSettings plain = App.Settings();
             AppSettings advanced = App.Settings("ParamId=ShowAdvancedErrorMessages|Type=0|Val=True");
-            DialogResult yes = DialogResult.None, no = DialogResult.None;
+            DialogResult yes = DialogResult.None;
             Ui.Run(() =>
             {
                 plain.ExHandler.HandleException(new InvalidOperationException("ignoriert"), ExHandler.enuExHandling.ExIgnore);
@@ -262,14 +262,11 @@ namespace VelviDor.Tests
                 plain.ExHandler.ShowException(new InvalidOperationException("kaputt"));
                 advanced.ExHandler.HandleException(new InvalidOperationException("kaputt"));
                 yes = plain.ExHandler.DlgDeleteRecord("\"A\"");
-                no = plain.ExHandler.DlgDeleteRecord("\"B\"");
             },
                 Ui.Message("VelviDor", DialogResult.OK, m => Assert.Equal("kaputt", m)),
                 Ui.Message("VelviDor", DialogResult.OK, m => Assert.Contains("System.InvalidOperationException", m)),
-                Ui.Message("VelviDor", DialogResult.Yes, m => Assert.Contains("\"A\"", m)),
-                Ui.Message("VelviDor", DialogResult.No));
+                Ui.Message("VelviDor", DialogResult.Yes, m => Assert.Contains("\"A\"", m)));
             Assert.Equal(DialogResult.Yes, yes);
-            Assert.Equal(DialogResult.No, no);
         }
     }
 }

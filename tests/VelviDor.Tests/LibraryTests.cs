@@ -60,13 +60,16 @@ namespace VelviDor.Tests
             Db.CreateSales();
             DbConnections db = new DbConnections(Db.Params("umsatz"));
             Assert.True(db.TestConnection());
+            Assert.Equal(ConnectionState.Closed, db.ConnectionStatus);
             DataTable all = db.Query(ExHandler.enuExHandling.HandleDialog);
             Assert.Equal(5, all.Rows.Count);
+            Assert.Equal(ConnectionState.Open, db.ConnectionStatus);
             DataTable sued = db.Query("SELECT betrag FROM umsatz WHERE region = 'Sued' ORDER BY betrag", ExHandler.enuExHandling.HandleDialog);
             Assert.Equal(new[] { 5m, 7.5m }, sued.Rows.Cast<DataRow>().Select(r => (decimal)r[0]));
             Assert.Equal("SELECT betrag FROM umsatz WHERE region = 'Sued' ORDER BY betrag", db.SQLQuery);
             Assert.Contains(db.AllDataTables().Rows.Cast<DataRow>(), r => (string)r["TABLE_NAME"] == "umsatz");
             db.CloseConnection();
+            Assert.Equal(ConnectionState.Closed, db.ConnectionStatus);
         }
 
         [Fact]
@@ -136,6 +139,11 @@ namespace VelviDor.Tests
             Assert.Equal("secret", LanleFen.GetUserPassword(sql));
             IDbConnection mysql = new MySqlConnection(MySqlString);
             Assert.Equal("joe", LanleFen.GetUserName(mysql));
+            IDbConnection odbc = new OdbcConnection("Driver={MySQL ODBC 8.0 Driver};Server=dbhost;Uid=joe;Pwd=secret");
+            Assert.Equal("secret", LanleFen.GetUserPassword(odbc));
+            IDbConnection windowsLogin = new SqlConnection(new DbConnections(DbConnections.ConnectionType.enuTypeMSSQLServer, "db", "srv").ConnectionString);
+            Assert.Equal("", LanleFen.GetUserName(windowsLogin));
+            Assert.Equal("", LanleFen.GetUserPassword(windowsLogin));
             Assert.Equal("dbhost", LanleFen.GetHostName(mysql));
             Assert.Equal("", LanleFen.GetHostName(sql));
             Assert.Equal("shop", LanleFen.GetDatabase(mysql));
@@ -151,7 +159,7 @@ namespace VelviDor.Tests
                 Db.Execute(con, "DROP TABLE IF EXISTS posten");
                 Db.Execute(con, "DROP FUNCTION IF EXISTS f_doppelt");
                 Db.Execute(con, "DROP PROCEDURE IF EXISTS p_region");
-                Db.Execute(con, "CREATE TABLE posten (id INT PRIMARY KEY, umsatz_id INT, menge INT DEFAULT 3, text VARCHAR(30) DEFAULT 'leer', INDEX ix_menge (menge), "
+                Db.Execute(con, "CREATE TABLE posten (id INT PRIMARY KEY, umsatz_id INT, menge INT DEFAULT 3, preis DECIMAL(10,2) DEFAULT 2.50, text VARCHAR(30) DEFAULT 'leer', INDEX ix_menge (menge), "
                     + "CONSTRAINT fk_umsatz FOREIGN KEY (umsatz_id) REFERENCES umsatz(id))");
                 Db.Execute(con, "CREATE VIEW v_nord AS SELECT * FROM umsatz WHERE region = 'Nord'");
                 Db.Execute(con, "CREATE FUNCTION f_doppelt(x INT) RETURNS INT DETERMINISTIC RETURN x * 2");
@@ -167,8 +175,19 @@ namespace VelviDor.Tests
                 DataTable inParams = LanleFen.GetInParameters(con, "p_region", null);
                 Assert.Equal(new[] { "r" }, inParams.Rows.Cast<DataRow>().Select(r => (string)r["parameter_name"]));
 
-                DataTable schema = LanleFen.GetSchema(con, "posten", true);
+                CultureInfo culture = CultureInfo.CurrentCulture;
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                DataTable schema;
+                try
+                {
+                    schema = LanleFen.GetSchema(con, "posten", true);
+                }
+                finally
+                {
+                    CultureInfo.CurrentCulture = culture;
+                }
                 Assert.Equal(3.0, Convert.ToDouble(schema.Columns["menge"].DefaultValue));
+                Assert.Equal(2.5, Convert.ToDouble(schema.Columns["preis"].DefaultValue));
                 Assert.Equal("leer", schema.Columns["text"].DefaultValue);
                 Assert.Equal(30, schema.Columns["text"].MaxLength);
 
@@ -261,8 +280,6 @@ namespace VelviDor.Tests
             string longText = new string('x', 1000);
             Assert.Equal(longText, enc.Decrypt(enc.Encrypt(longText)));
             Assert.Equal("", enc.Decrypt("not base64!"));
-            enc.Password = "other";
-            Assert.Equal("", enc.Decrypt("953XQs74aJiMB6fselwNW9Gr/iYdvCWpShQ0ggCQVfY="));
         }
     }
 

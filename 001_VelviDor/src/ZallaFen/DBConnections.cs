@@ -231,9 +231,9 @@ namespace ZallaFen
 			{
 				ConnectionState cRet = ConnectionState.Closed;
 
-				if (Connection != null)
+				if (mcConnection != null)
 				{
-					cRet = Connection.State;
+					cRet = mcConnection.State;
 				}
 
 				return cRet;

@@ -1867,6 +1867,10 @@ namespace ZallaFen.DBConnection
             myEnd = connectionString.IndexOf("USER ID=");
             if (myEnd == -1)
             {
+                if (connectionString.IndexOf("UID=") == -1)
+                {
+                    return myRetVal;
+                }
                 myEnd = connectionString.IndexOf("UID=") + 4;
                 myStart = connectionString.IndexOf(";", myEnd - 4);
             }
@@ -1894,9 +1898,9 @@ namespace ZallaFen.DBConnection
             int myEnd = 0;
             int myStart = 0;
 
-            if (connectionString.IndexOf("PASSWORD=") > 0)
+            if (connectionString.IndexOf("PASSWORD=") > 0 || connectionString.IndexOf("PWD=") > 0)
             {
-                myEnd = connectionString.IndexOf("PASSWORD=") + 9;
+                myEnd = connectionString.IndexOf("PASSWORD=");
                 if (myEnd == -1)
                 {
                     myEnd = connectionString.IndexOf("PWD=") + 4;
@@ -1904,6 +1908,7 @@ namespace ZallaFen.DBConnection
                 }
                 else
                 {
+                    myEnd += 9;
                     myStart = connectionString.IndexOf(";", myEnd - 9);
                 }
 

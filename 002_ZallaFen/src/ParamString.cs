@@ -12,7 +12,7 @@ namespace ZallaFen
 
 		public ParamString(string sParams)
 		{
-			foreach (string sPart in (sParams ?? "").Split('|'))
+			foreach (string sPart in sParams.Split('|'))
 			{
 				int iPos = sPart.IndexOf('=');
 				if (iPos > 0)
@@ -21,7 +21,12 @@ namespace ZallaFen
 		}
 		private int IndexOf(string sName)
 		{
-			return this.mlstParams.FindIndex(p => string.Equals(p.Key, sName, StringComparison.OrdinalIgnoreCase));
+			for (int i = 0; i < this.mlstParams.Count; i++)
+			{
+				if (string.Equals(this.mlstParams[i].Key, sName, StringComparison.OrdinalIgnoreCase))
+					return i;
+			}
+			return -1;
 		}
 		public string GetValue(string sName)
 		{
@@ -30,7 +35,10 @@ namespace ZallaFen
 		}
 		public string GetValue(string sName, string sDefault)
 		{
-			return this.GetValue(sName) ?? sDefault;
+			string sValue = this.GetValue(sName);
+			if (sValue == null)
+				return sDefault;
+			return sValue;
 		}
 		public void SetValue(string sName, object value)
 		{
@@ -42,7 +50,14 @@ namespace ZallaFen
 		}
 		public override string ToString()
 		{
-			return string.Join("|", this.mlstParams.ConvertAll(p => p.Key + "=" + p.Value));
+			string sRet = "";
+			for (int i = 0; i < this.mlstParams.Count; i++)
+			{
+				if (i > 0)
+					sRet += "|";
+				sRet += this.mlstParams[i].Key + "=" + this.mlstParams[i].Value;
+			}
+			return sRet;
 		}
 	}
 }

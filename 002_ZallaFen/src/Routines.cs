@@ -10,7 +10,9 @@ namespace ZallaFen
 		/// </summary>
 		public static string AppBaseName()
 		{
-			Assembly asm = Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly();
+			Assembly asm = Assembly.GetEntryAssembly();
+			if (asm == null)
+				asm = Assembly.GetExecutingAssembly();
 			return Path.GetFileNameWithoutExtension(asm.Location);
 		}
 	}

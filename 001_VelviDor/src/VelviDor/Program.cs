@@ -18,14 +18,18 @@ namespace VelviDor
         [STAThread]
         public static void Main(string[] args)
         {
-            // Started through a path with backslashes (as DataAnalyzer starts it), Mono looks for the program's
-            // assemblies in the folder above the program's; they are loaded from the program's folder instead.
-            AppDomain.CurrentDomain.AssemblyResolve += (s, e) =>
-            {
-                string sFile = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), new AssemblyName(e.Name).Name + ".dll");
-                return File.Exists(sFile) ? Assembly.LoadFrom(sFile) : null;
-            };
+            AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
             Start(args);
+        }
+
+        /// <summary>
+        /// Started through a path with backslashes (as DataAnalyzer starts it), Mono looks for the program's
+        /// assemblies in the folder above the program's; they are loaded from the program's folder instead.
+        /// </summary>
+        private static Assembly CurrentDomain_AssemblyResolve(object sender, ResolveEventArgs e)
+        {
+            string sFile = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), new AssemblyName(e.Name).Name + ".dll");
+            return File.Exists(sFile) ? Assembly.LoadFrom(sFile) : null;
         }
 
         private static void Start(string[] args)

@@ -25,8 +25,8 @@ namespace VelviDor
         {
             this.InitializeComponent();
             this.mclsAppSettings = clsX;
-            this.msCaption = sCaption ?? "";
-            this.msXMLConfigFile = sXMLConfigFile ?? "";
+            this.msCaption = sCaption;
+            this.msXMLConfigFile = sXMLConfigFile;
             this.dtData = dtX;
         }
 
@@ -95,15 +95,17 @@ namespace VelviDor
 
         private void pivotGridControl1_PopupMenuShowing(object sender, PivotPopupMenuEventArgs e)
         {
-            PivotGridField field = e.Field;
-            e.Menu.Items.Add("Spalte kombinieren...", null, (s, a) => this.CombineColumn(field));
+            ToolStripItem mnuCombine = e.Menu.Items.Add("Spalte kombinieren...", null, new EventHandler(this.mnuCombine_Click));
+            mnuCombine.Tag = e.Field;
         }
 
         /// <summary>
-        /// The chosen field joins the group of the field at hand; no choice takes the field at hand out of its group.
+        /// The chosen field joins the group of the field at hand (the item's Tag); no choice takes the field at hand
+        /// out of its group.
         /// </summary>
-        private void CombineColumn(PivotGridField field)
+        private void mnuCombine_Click(object sender, EventArgs e)
         {
+            PivotGridField field = (PivotGridField)((ToolStripItem)sender).Tag;
             PivotGridField fieldChosen = null;
             using (frmChooseColumn frmX = new frmChooseColumn(this.mclsAppSettings, this.pivotGridControl1.Fields))
             {

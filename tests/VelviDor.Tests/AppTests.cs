@@ -125,8 +125,8 @@ namespace VelviDor.Tests
             Assert.Equal(1, rowsAfterDelete);
             Assert.Equal(2, opened.Rows.Count);
             Assert.All(opened.Rows.Cast<DataRow>(), r => Assert.Equal("Sued", r["region"]));
-            // the remaining entries are written back, without their GUID
-            Assert.Equal(new[] { "1#Access-Datei#ConnectionType=1|DataSource=C:\\daten.mdb", "6#Sued#" + Db.Params("umsatz_sued") }, App.ReadConnections());
+            // the remaining entries are written back, with their GUID
+            Assert.Equal(new[] { "1#Access-Datei#ConnectionType=1|DataSource=C:\\daten.mdb", "6#Sued#" + Db.Params("umsatz_sued") + "#0f8fad5b-d9cb-469f-a165-70867728950e" }, App.ReadConnections());
         }
     }
 

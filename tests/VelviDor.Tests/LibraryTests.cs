@@ -39,6 +39,9 @@ namespace VelviDor.Tests
                 Connection(DbConnections.ConnectionType.enuTypeMSSQLServer, "UserName=sa|UserPassword=pw|SQLPort=1433|UseTCPIP=True").ConnectionString);
             Assert.Equal("Server=srv;Port=3307;Database=C:\\data\\db.mdb;Uid=u;Pwd=p",
                 Connection(DbConnections.ConnectionType.enuTypeMySQL, "UserName=u|UserPassword=p|SQLPort=3307").ConnectionString);
+            // no built-in account: a user login given no user logs in as the Windows user
+            Assert.Equal("Data Source=\"srv\";Initial Catalog=\"db\";Integrated Security=SSPI",
+                new DbConnections(DbConnections.ConnectionType.enuTypeMSSQLServer, "db", "srv", false).ConnectionString);
             // the port belongs to the server
             Assert.Equal("srv,1433", new SqlConnection(Connection(DbConnections.ConnectionType.enuTypeMSSQLServer, "UseWindowsAuthentication=True|SQLPort=1433").ConnectionString).DataSource);
         }
@@ -258,12 +261,14 @@ namespace VelviDor.Tests
             Assert.Equal(new byte[] { 0x47, 0x72, 0xF6, 0xDF, 0x65, 0x20, 0x35, 0x80, 13, 10, 0x84, 13, 10 }, File.ReadAllBytes(path));
 
             AnsiFileHandler.Writer append = new AnsiFileHandler.Writer(path, FileMode.Append);
+            append.WriteLine(new string('x', 5000));
             append.WriteLine("Ende");
             append.Dispose();
             AnsiFileHandler.Reader reader = new AnsiFileHandler.Reader(path);
             Assert.Equal("Größe 5€", reader.ReadLine());
             reader.Codepage = AnsiFileHandler.enuCodepages.german_437;
             Assert.Equal("ä", reader.ReadLine());
+            Assert.Equal(new string('x', 5000), reader.ReadLine());
             Assert.Equal("Ende", reader.ReadLine());
             Assert.Null(reader.ReadLine());
             reader.Dispose();

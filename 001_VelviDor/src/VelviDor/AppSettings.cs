@@ -323,13 +323,15 @@ namespace VelviDor
 			{
 				RegistryKey RK = Registry.CurrentUser.OpenSubKey("Software", true);
 				if (RK.GetValue(RegistryPath) == null)
-					RK.CreateSubKey(RegistryPath);
+					RK.CreateSubKey(RegistryPath).Close();
 
 				RegistryKey	RKN = RK.OpenSubKey(RegistryPath, true);
 				string sVersion = AppVersion.ToString();
 				string sValue = DataHandler.CString(RKN.GetValue("Version"));  
 				if (sValue != sVersion)
 					RKN.SetValue("Version",AppVersion);
+				RKN.Close();
+				RK.Close();
 			}
 			catch {}
 		}
@@ -339,12 +341,14 @@ namespace VelviDor
 			{
 				RegistryKey RK = Registry.CurrentUser.OpenSubKey("Software", true);
 				if (RK.GetValue(RegistryPath) == null)
-					RK.CreateSubKey(RegistryPath);
+					RK.CreateSubKey(RegistryPath).Close();
 
 				RegistryKey	RKN = RK.OpenSubKey(RegistryPath, true);
 				string sValue = DataHandler.CString(RKN.GetValue("AppPath"));  
 				if (sValue != AppPath)
 					RKN.SetValue("AppPath",AppPath);
+				RKN.Close();
+				RK.Close();
 			}
 			catch {}
 		}

@@ -62,6 +62,11 @@ namespace VelviDor
                 mfieldReturn = cBoxItem.PivotField;
                 Close();
             }
+            else if (cmbFields.SelectedItem != null)
+            {
+                // <Leer>: no field, which takes the field at hand out of its group.
+                Close();
+            }
         }
 
         private void btnCancel_Click(object sender, EventArgs e)

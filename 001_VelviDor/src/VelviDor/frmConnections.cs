@@ -418,6 +418,7 @@ namespace VelviDor
                             frmPivotGrid objForm = new frmPivotGrid(this.mclsAppSettings, "", "", tblData);
                             objForm.ConnectionID = objGUID;
                             objForm.ShowDialog();
+                            objForm.Dispose();
                         }
                         else
                         {
@@ -474,9 +475,12 @@ namespace VelviDor
                         {
                             continue;
                         }
-                        // Only three fields are written, so any GUID read from the file is not
-                        // carried into the rewritten line.
+                        // A GUID read from the file is carried into the rewritten line.
                         string strLine = (( int )this.dtRecords.Rows[ i ][ "OleType" ]).ToString() + "#" + this.dtRecords.Rows[ i ][ "Description" ].ToString() + "#" + this.dtRecords.Rows[ i ][ "ParamString" ].ToString();
+                        if (this.dtRecords.Rows[ i ][ "GUID" ].ToString() != "")
+                        {
+                            strLine = strLine + "#" + this.dtRecords.Rows[ i ][ "GUID" ].ToString();
+                        }
                         this.mclsAppSettings.ConnectionsFileHandler.WriteLine(encrypt.Encrypt(strLine));
                     }
                 }

@@ -96,6 +96,10 @@ namespace ZallaFen
 						}	
 						else
 						{
+							if (i == byt.Length)
+							{
+								Array.Resize(ref byt, byt.Length * 2);
+							}
 							byt[i] = x;
 							miBytesRead++;
 							i++;
@@ -105,7 +109,7 @@ namespace ZallaFen
 				}
 				catch (Exception )
 				{
-					return null;
+					throw;
 				}
 			}
 			#endregion

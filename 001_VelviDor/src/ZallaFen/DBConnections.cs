@@ -580,10 +580,6 @@ namespace ZallaFen
 						mUser="Admin";
 					break;
 				case ConnectionType.enuTypeMSSQLServer:
-					if (mUser=="")
-						mUser="sa";
-					if (mPassword=="")
-						mPassword="sa";
 					if (mServerName=="")
 						mServerName="(local)\\SQLEXPRESS";
 					break;

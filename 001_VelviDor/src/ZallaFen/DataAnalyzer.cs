@@ -100,7 +100,11 @@ namespace ZallaFen
 					return;
 				}
 
-				daExecProgram(sPath, "ConfigFile=\"" + sFileName + "\"", false);
+				if (daExecProgram(sPath, "ConfigFile=\"" + sFileName + "\"", false) == false)
+				{
+					File.Delete(sFileName);
+					throw new Exception("VelviDor konnte nicht gestartet werden: " + sPath);
+				}
 			}
 			catch (Exception ex)
 			{
@@ -286,7 +290,7 @@ namespace ZallaFen
 			string sRet = "";
 			try
 			{
-				string sFileName = daTrailingSlash(Path.GetTempPath()) + "daConfig.txt";
+				string sFileName = daTrailingSlash(Path.GetTempPath()) + "daConfig" + Guid.NewGuid().ToString("N") + ".txt";
 				//File löschen, falls vorhanden
 				if (File.Exists(sFileName))
 				{
@@ -370,11 +374,13 @@ namespace ZallaFen
 			{
 				RegistryKey skRegistryKey = Registry.CurrentUser.OpenSubKey("Software");
 				RegistryKey sKey = skRegistryKey.OpenSubKey(cdaAppName);
+				skRegistryKey.Close();
 				if (sKey == null)
 				{
 					return "";
 				}
 				sTmp = DataHandler.CString(sKey.GetValue("AppPath"));
+				sKey.Close();
 			}
 			catch (Exception ex)
 			{

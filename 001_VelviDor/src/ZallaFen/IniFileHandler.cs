@@ -7,7 +7,7 @@ namespace ZallaFen
 	public class IniFileHandler
 	{
 	#region Declarations
-		private	ArrayList	marrIniValues;
+		private	ArrayList	marrIniValues = new ArrayList();
 		private	string		msIniFilePath = null;
 		private	bool		mbIsModified = false;
 		public enum enuExHandling{ExIgnore=0, ExThrow=2}

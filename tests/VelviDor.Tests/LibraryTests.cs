@@ -130,7 +130,7 @@ namespace VelviDor.Tests
                 LanleFen.GetDefaultConnectionString(LanleFen.DBConnectionType.ConnectionTypeODBC, DataHandler.SupportedDatabases.MSAccess));
             Assert.Equal("Driver={Microsoft Access Driver (*.mdb)};Dbq=C:\\a.mdb;Uid=admin;Pwd=",
                 LanleFen.GetConnectionString(LanleFen.DBConnectionType.ConnectionTypeODBC, DataHandler.SupportedDatabases.MSAccess, "", "C:\\a.mdb", "admin", "", "", "Microsoft Access Driver (*.mdb)"));
-            Assert.Equal("Server=srv;Database=db;User Id=\"u\";Password=p;Trusted_Connection=#Trusted_Connection#;Encrypt=#Encrypt#;MultipleActiveResultSets=#MultipleActiveResultSets#",
+            Assert.Equal("Server=srv;Database=db;User Id=\"u\";Password=p",
                 LanleFen.GetConnectionString(LanleFen.DBConnectionType.ConnectionTypeSQLNative, DataHandler.SupportedDatabases.SQLNativeServer, "srv", "db", "u", "p"));
         }
 
@@ -140,6 +140,7 @@ namespace VelviDor.Tests
             IDbConnection sql = new SqlConnection("Data Source=srv;User ID=joe;Password=secret;Initial Catalog=db");
             Assert.Equal("joe", LanleFen.GetUserName(sql));
             Assert.Equal("secret", LanleFen.GetUserPassword(sql));
+            Assert.Equal("secret", LanleFen.GetUserPassword(new SqlConnection("Password=secret;Data Source=srv")));
             IDbConnection mysql = new MySqlConnection(MySqlString);
             Assert.Equal("joe", LanleFen.GetUserName(mysql));
             IDbConnection odbc = new OdbcConnection("Driver={MySQL ODBC 8.0 Driver};Server=dbhost;Uid=joe;Pwd=secret");
@@ -162,6 +163,9 @@ namespace VelviDor.Tests
                 Db.Execute(con, "DROP TABLE IF EXISTS posten");
                 Db.Execute(con, "DROP FUNCTION IF EXISTS f_doppelt");
                 Db.Execute(con, "DROP PROCEDURE IF EXISTS p_region");
+                Db.Execute(con, "DROP TABLE IF EXISTS lager_1, lager11");
+                Db.Execute(con, "CREATE TABLE lager_1 (id INT, menge INT)");
+                Db.Execute(con, "CREATE TABLE lager11 (id INT, ort VARCHAR(20))");
                 Db.Execute(con, "CREATE TABLE posten (id INT PRIMARY KEY, umsatz_id INT, menge INT DEFAULT 3, preis DECIMAL(10,2) DEFAULT 2.50, text VARCHAR(30) DEFAULT 'leer', INDEX ix_menge (menge), "
                     + "CONSTRAINT fk_umsatz FOREIGN KEY (umsatz_id) REFERENCES umsatz(id))");
                 Db.Execute(con, "CREATE VIEW v_nord AS SELECT * FROM umsatz WHERE region = 'Nord'");
@@ -193,6 +197,8 @@ namespace VelviDor.Tests
                 Assert.Equal(2.5, Convert.ToDouble(schema.Columns["preis"].DefaultValue));
                 Assert.Equal("leer", schema.Columns["text"].DefaultValue);
                 Assert.Equal(30, schema.Columns["text"].MaxLength);
+                // the column look-up also finds lager11, whose column lager_1 lacks
+                Assert.Equal(new[] { "id", "menge" }, LanleFen.GetSchema(con, "lager_1", true).Columns.Cast<DataColumn>().Select(c => c.ColumnName));
 
                 IDbCommand cmd = con.CreateCommand();
                 cmd.CommandText = "SELECT COUNT(*) FROM umsatz WHERE region = @region";

@@ -597,6 +597,10 @@ namespace ZallaFen.DBConnection
                     }
                 }
             }
+            else
+            {
+                myRetVal = IsDBProviderAvailable("OracleClient");
+            }
             return myRetVal;
         }
 
@@ -612,6 +616,10 @@ namespace ZallaFen.DBConnection
             if (m_conbuilder.ContainsKey("data source"))
             {
                 m_prov = m_conbuilder["data source"].ToString();
+            }
+            else if (m_conbuilder.ContainsKey("server"))
+            {
+                m_prov = m_conbuilder["server"].ToString();
             }
 
             System.Data.SqlClient.SqlClientFactory dbfac = System.Data.SqlClient.SqlClientFactory.Instance;
@@ -1091,12 +1099,17 @@ namespace ZallaFen.DBConnection
                     {
                         string columnName = DataHandler.CString(mySchema.Rows[i]["COLUMN_NAME"]);
                         DataColumn currColumn = retSchema.Columns[columnName];
+                        if (currColumn == null)
+                        {
+                            // a column of another table that the look-up returns too (same name elsewhere, or matching its pattern)
+                            continue;
+                        }
                         if (DataHandler.IsNumericType(currColumn.DataType) || currColumn.DataType == typeof(Boolean))
                         {
                             if (currColumn.AutoIncrement == false)
                             {
                                 object colDefault = StripValue(mySchema.Rows[i]["COLUMN_DEFAULT"]);
-                                if (DataHandler.CDouble(colDefault) > 0)
+                                if (DataHandler.CDouble(colDefault) != 0)
                                 {
                                     currColumn.DefaultValue = DataHandler.CDouble(colDefault);
                                 }
@@ -1680,6 +1693,8 @@ namespace ZallaFen.DBConnection
             connectionString = connectionString.Replace("#Port#", sPort);
             connectionString = connectionString.Replace("#Driver#", sDriverOrProvider);
             connectionString = connectionString.Replace("#Provider#", sDriverOrProvider);
+            // keys that no argument fills (Trusted_Connection, Encrypt, Option, Location, ...) are left out
+            connectionString = System.Text.RegularExpressions.Regex.Replace(connectionString, "(^|;)([^;=]+)=\"?#\\2#\"?", "").TrimStart(';');
 
             return connectionString;
         }
@@ -1898,7 +1913,7 @@ namespace ZallaFen.DBConnection
             int myEnd = 0;
             int myStart = 0;
 
-            if (connectionString.IndexOf("PASSWORD=") > 0 || connectionString.IndexOf("PWD=") > 0)
+            if (connectionString.IndexOf("PASSWORD=") > -1 || connectionString.IndexOf("PWD=") > -1)
             {
                 myEnd = connectionString.IndexOf("PASSWORD=");
                 if (myEnd == -1)

@@ -102,20 +102,20 @@ namespace VelviDor.Tests
         [Fact]
         public void FactoriesAndDetection()
         {
-            Assert.IsType<MySqlConnection>(LanleFen.GetConnection(MySqlString, LanleFen.DBConnectionType.ConnectionTypeMySQL));
-            Assert.IsType<SqlConnection>(LanleFen.GetConnection("Data Source=srv", LanleFen.DBConnectionType.ConnectionTypeSQLNative));
-            Assert.Null(LanleFen.GetConnection("x=y", LanleFen.DBConnectionType.ConnectionTypeNone));
-            IDbConnection odbc = LanleFen.GetConnection("Driver={MySQL ODBC 8.0 Driver};Server=h", LanleFen.DBConnectionType.ConnectionTypeODBC);
-            Assert.Equal(LanleFen.DBConnectionType.ConnectionTypeODBC, LanleFen.GetConnectionType(odbc));
-            Assert.Equal(DataHandler.SupportedDatabases.MySQL, LanleFen.GetDatabaseFromConnection(odbc));
-            Assert.Equal(DataHandler.SupportedDatabases.SQLNativeServer, LanleFen.GetDatabaseFromConnection(new SqlConnection("Data Source=x.database.windows.net")));
-            Assert.Equal(DataHandler.SupportedDatabases.SQLServer, LanleFen.GetDatabaseFromConnection(new SqlConnection("Data Source=srv")));
-            Assert.Equal(DataHandler.SupportedDatabases.MSAccess, LanleFen.GetDatabaseFromConnection(null));
-            Assert.Equal(DataHandler.SupportedDatabases.PostgreSQL, LanleFen.GetDatabaseFromString("PostgreSQL Unicode"));
-            Assert.Equal(DataHandler.SupportedDatabases.MSAccess, LanleFen.GetDatabaseFromString("Microsoft Access Driver"));
-            IDataAdapter adapter = LanleFen.GetAdapter(new MySqlConnection(MySqlString), "SELECT 1");
-            Assert.Equal(LanleFen.DBConnectionType.ConnectionTypeMySQL, LanleFen.GetConnectionType(adapter));
-            LanleFen.SetAdapterTimeout(adapter, 77);
+            Assert.IsType<MySqlConnection>(SDDBConnection.GetConnection(MySqlString, SDDBConnection.DBConnectionType.ConnectionTypeMySQL));
+            Assert.IsType<SqlConnection>(SDDBConnection.GetConnection("Data Source=srv", SDDBConnection.DBConnectionType.ConnectionTypeSQLNative));
+            Assert.Null(SDDBConnection.GetConnection("x=y", SDDBConnection.DBConnectionType.ConnectionTypeNone));
+            IDbConnection odbc = SDDBConnection.GetConnection("Driver={MySQL ODBC 8.0 Driver};Server=h", SDDBConnection.DBConnectionType.ConnectionTypeODBC);
+            Assert.Equal(SDDBConnection.DBConnectionType.ConnectionTypeODBC, SDDBConnection.GetConnectionType(odbc));
+            Assert.Equal(DataHandler.SupportedDatabases.MySQL, SDDBConnection.GetDatabaseFromConnection(odbc));
+            Assert.Equal(DataHandler.SupportedDatabases.SQLNativeServer, SDDBConnection.GetDatabaseFromConnection(new SqlConnection("Data Source=x.database.windows.net")));
+            Assert.Equal(DataHandler.SupportedDatabases.SQLServer, SDDBConnection.GetDatabaseFromConnection(new SqlConnection("Data Source=srv")));
+            Assert.Equal(DataHandler.SupportedDatabases.MSAccess, SDDBConnection.GetDatabaseFromConnection(null));
+            Assert.Equal(DataHandler.SupportedDatabases.PostgreSQL, SDDBConnection.GetDatabaseFromString("PostgreSQL Unicode"));
+            Assert.Equal(DataHandler.SupportedDatabases.MSAccess, SDDBConnection.GetDatabaseFromString("Microsoft Access Driver"));
+            IDataAdapter adapter = SDDBConnection.GetAdapter(new MySqlConnection(MySqlString), "SELECT 1");
+            Assert.Equal(SDDBConnection.DBConnectionType.ConnectionTypeMySQL, SDDBConnection.GetConnectionType(adapter));
+            SDDBConnection.SetAdapterTimeout(adapter, 77);
             Assert.Equal(77, ((MySqlDataAdapter)adapter).SelectCommand.CommandTimeout);
         }
 
@@ -123,34 +123,34 @@ namespace VelviDor.Tests
         public void ConnectionStringKeysDefaultsAndFilling()
         {
             Assert.Equal(new[] { "Server", "Port", "Database", "Uid", "Pwd" },
-                LanleFen.GetConnectionStringKeys(LanleFen.DBConnectionType.ConnectionTypeMySQL, DataHandler.SupportedDatabases.MySQL));
-            Assert.Null(LanleFen.GetConnectionStringKeys(LanleFen.DBConnectionType.ConnectionTypeMySQL, DataHandler.SupportedDatabases.Oracle));
-            Assert.Equal("", LanleFen.GetDefaultConnectionString(LanleFen.DBConnectionType.ConnectionTypeNone, DataHandler.SupportedDatabases.MySQL));
+                SDDBConnection.GetConnectionStringKeys(SDDBConnection.DBConnectionType.ConnectionTypeMySQL, DataHandler.SupportedDatabases.MySQL));
+            Assert.Null(SDDBConnection.GetConnectionStringKeys(SDDBConnection.DBConnectionType.ConnectionTypeMySQL, DataHandler.SupportedDatabases.Oracle));
+            Assert.Equal("", SDDBConnection.GetDefaultConnectionString(SDDBConnection.DBConnectionType.ConnectionTypeNone, DataHandler.SupportedDatabases.MySQL));
             Assert.Equal("Driver={#Driver#};Dbq=#Dbq#;Uid=#Uid#;Pwd=#Pwd#",
-                LanleFen.GetDefaultConnectionString(LanleFen.DBConnectionType.ConnectionTypeODBC, DataHandler.SupportedDatabases.MSAccess));
+                SDDBConnection.GetDefaultConnectionString(SDDBConnection.DBConnectionType.ConnectionTypeODBC, DataHandler.SupportedDatabases.MSAccess));
             Assert.Equal("Driver={Microsoft Access Driver (*.mdb)};Dbq=C:\\a.mdb;Uid=admin;Pwd=",
-                LanleFen.GetConnectionString(LanleFen.DBConnectionType.ConnectionTypeODBC, DataHandler.SupportedDatabases.MSAccess, "", "C:\\a.mdb", "admin", "", "", "Microsoft Access Driver (*.mdb)"));
+                SDDBConnection.GetConnectionString(SDDBConnection.DBConnectionType.ConnectionTypeODBC, DataHandler.SupportedDatabases.MSAccess, "", "C:\\a.mdb", "admin", "", "", "Microsoft Access Driver (*.mdb)"));
             Assert.Equal("Server=srv;Database=db;User Id=\"u\";Password=p",
-                LanleFen.GetConnectionString(LanleFen.DBConnectionType.ConnectionTypeSQLNative, DataHandler.SupportedDatabases.SQLNativeServer, "srv", "db", "u", "p"));
+                SDDBConnection.GetConnectionString(SDDBConnection.DBConnectionType.ConnectionTypeSQLNative, DataHandler.SupportedDatabases.SQLNativeServer, "srv", "db", "u", "p"));
         }
 
         [Fact]
         public void UserPasswordAndHostOfAConnection()
         {
             IDbConnection sql = new SqlConnection("Data Source=srv;User ID=joe;Password=secret;Initial Catalog=db");
-            Assert.Equal("joe", LanleFen.GetUserName(sql));
-            Assert.Equal("secret", LanleFen.GetUserPassword(sql));
-            Assert.Equal("secret", LanleFen.GetUserPassword(new SqlConnection("Password=secret;Data Source=srv")));
+            Assert.Equal("joe", SDDBConnection.GetUserName(sql));
+            Assert.Equal("secret", SDDBConnection.GetUserPassword(sql));
+            Assert.Equal("secret", SDDBConnection.GetUserPassword(new SqlConnection("Password=secret;Data Source=srv")));
             IDbConnection mysql = new MySqlConnection(MySqlString);
-            Assert.Equal("joe", LanleFen.GetUserName(mysql));
+            Assert.Equal("joe", SDDBConnection.GetUserName(mysql));
             IDbConnection odbc = new OdbcConnection("Driver={MySQL ODBC 8.0 Driver};Server=dbhost;Uid=joe;Pwd=secret");
-            Assert.Equal("secret", LanleFen.GetUserPassword(odbc));
+            Assert.Equal("secret", SDDBConnection.GetUserPassword(odbc));
             IDbConnection windowsLogin = new SqlConnection(new DbConnections(DbConnections.ConnectionType.enuTypeMSSQLServer, "db", "srv").ConnectionString);
-            Assert.Equal("", LanleFen.GetUserName(windowsLogin));
-            Assert.Equal("", LanleFen.GetUserPassword(windowsLogin));
-            Assert.Equal("dbhost", LanleFen.GetHostName(mysql));
-            Assert.Equal("", LanleFen.GetHostName(sql));
-            Assert.Equal("shop", LanleFen.GetDatabase(mysql));
+            Assert.Equal("", SDDBConnection.GetUserName(windowsLogin));
+            Assert.Equal("", SDDBConnection.GetUserPassword(windowsLogin));
+            Assert.Equal("dbhost", SDDBConnection.GetHostName(mysql));
+            Assert.Equal("", SDDBConnection.GetHostName(sql));
+            Assert.Equal("shop", SDDBConnection.GetDatabase(mysql));
         }
 
         [Fact]
@@ -172,14 +172,14 @@ namespace VelviDor.Tests
                 Db.Execute(con, "CREATE FUNCTION f_doppelt(x INT) RETURNS INT DETERMINISTIC RETURN x * 2");
                 Db.Execute(con, "CREATE PROCEDURE p_region(IN r VARCHAR(20), OUT n INT) SELECT COUNT(*) INTO n FROM umsatz WHERE region = r");
 
-                Assert.Contains("MariaDB", LanleFen.GetServerType(con));
-                Assert.Contains(LanleFen.GetAllViews(con).Rows.Cast<DataRow>(), r => (string)r["TABLE_NAME"] == "v_nord");
-                Assert.Equal(new[] { "fk_umsatz" }, LanleFen.GetTableForeignKeys(con, null, "posten"));
-                Assert.Contains(LanleFen.GetTableIndexes(con, null, "posten").Rows.Cast<DataRow>(), r => (string)r["INDEX_NAME"] == "ix_menge");
-                Assert.Empty(LanleFen.GetTableIndexes(con, null, "posten' OR '1'='1").Rows);
-                Assert.Contains("f_doppelt", LanleFen.GetTableFunctions(con, null));
-                Assert.Contains("p_region", LanleFen.GetTableProcedures(con, null));
-                DataTable inParams = LanleFen.GetInParameters(con, "p_region", null);
+                Assert.Contains("MariaDB", SDDBConnection.GetServerType(con));
+                Assert.Contains(SDDBConnection.GetAllViews(con).Rows.Cast<DataRow>(), r => (string)r["TABLE_NAME"] == "v_nord");
+                Assert.Equal(new[] { "fk_umsatz" }, SDDBConnection.GetTableForeignKeys(con, null, "posten"));
+                Assert.Contains(SDDBConnection.GetTableIndexes(con, null, "posten").Rows.Cast<DataRow>(), r => (string)r["INDEX_NAME"] == "ix_menge");
+                Assert.Empty(SDDBConnection.GetTableIndexes(con, null, "posten' OR '1'='1").Rows);
+                Assert.Contains("f_doppelt", SDDBConnection.GetTableFunctions(con, null));
+                Assert.Contains("p_region", SDDBConnection.GetTableProcedures(con, null));
+                DataTable inParams = SDDBConnection.GetInParameters(con, "p_region", null);
                 Assert.Equal(new[] { "r" }, inParams.Rows.Cast<DataRow>().Select(r => (string)r["parameter_name"]));
 
                 CultureInfo culture = CultureInfo.CurrentCulture;
@@ -187,7 +187,7 @@ namespace VelviDor.Tests
                 DataTable schema;
                 try
                 {
-                    schema = LanleFen.GetSchema(con, "posten", true);
+                    schema = SDDBConnection.GetSchema(con, "posten", true);
                 }
                 finally
                 {
@@ -198,15 +198,15 @@ namespace VelviDor.Tests
                 Assert.Equal("leer", schema.Columns["text"].DefaultValue);
                 Assert.Equal(30, schema.Columns["text"].MaxLength);
                 // the column look-up also finds lager11, whose column lager_1 lacks
-                Assert.Equal(new[] { "id", "menge" }, LanleFen.GetSchema(con, "lager_1", true).Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+                Assert.Equal(new[] { "id", "menge" }, SDDBConnection.GetSchema(con, "lager_1", true).Columns.Cast<DataColumn>().Select(c => c.ColumnName));
 
                 IDbCommand cmd = con.CreateCommand();
                 cmd.CommandText = "SELECT COUNT(*) FROM umsatz WHERE region = @region";
-                LanleFen.AddParameter(cmd, "@region", DbType.String, "Nord");
+                SDDBConnection.AddParameter(cmd, "@region", DbType.String, "Nord");
                 Assert.Equal(3L, Convert.ToInt64(cmd.ExecuteScalar()));
             }
             // Look-ups that only MSSQL and MySQL know refuse other connections
-            Exception ex = Assert.Throws<Exception>(() => LanleFen.GetTableFunctions(new OdbcConnection("Driver={Firebird}"), null));
+            Exception ex = Assert.Throws<Exception>(() => SDDBConnection.GetTableFunctions(new OdbcConnection("Driver={Firebird}"), null));
             Assert.Contains("nur für MSSQL und MySQL", ex.Message);
         }
 
@@ -218,9 +218,9 @@ namespace VelviDor.Tests
             drivers.SetValue("SQL Server", "Installed");
             try
             {
-                Assert.True(LanleFen.IsProviderAvailable("Driver={SQL Server};Server=srv", LanleFen.DBConnectionType.ConnectionTypeODBC));
-                Assert.False(LanleFen.IsProviderAvailable("Driver={Firebird};Server=srv", LanleFen.DBConnectionType.ConnectionTypeODBC));
-                Assert.Null(LanleFen.GetConnection("Driver={Firebird}", LanleFen.DBConnectionType.ConnectionTypeODBC, true));
+                Assert.True(SDDBConnection.IsProviderAvailable("Driver={SQL Server};Server=srv", SDDBConnection.DBConnectionType.ConnectionTypeODBC));
+                Assert.False(SDDBConnection.IsProviderAvailable("Driver={Firebird};Server=srv", SDDBConnection.DBConnectionType.ConnectionTypeODBC));
+                Assert.Null(SDDBConnection.GetConnection("Driver={Firebird}", SDDBConnection.DBConnectionType.ConnectionTypeODBC, true));
             }
             finally
             {

@@ -4,7 +4,7 @@ using ExceptionHandling;
 
 namespace ZallaFen
 {
-	using SDDBConnection = DBConnection.LanleFen;
+	using SDDBConnection = DBConnection.SDDBConnection;
 
 	public class DbConnections
 	{

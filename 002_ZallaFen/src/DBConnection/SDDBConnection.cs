@@ -11,7 +11,7 @@ using ZallaFen.DBConnection;
 
 namespace ZallaFen.DBConnection
 {
-    public class LanleFen
+    public class SDDBConnection
     {
 
 

@@ -52,26 +52,22 @@ namespace VelviDor
             {
                 string objReturn = "";
                 object selectedItem = this.cmbDataSource.SelectedItem;
-                if (!ReferenceEquals(selectedItem, null))
+                if (selectedItem != null)
                 {
-                    string dataSource = selectedItem.ToString();
-                    if (dataSource != null)
+                    switch (selectedItem.ToString())
                     {
-                        switch (dataSource)
-                        {
-                            case "MS Access":
-                                objReturn = "OleType=" + 2 + " OR OleType=" + 1;
-                                break;
-                            case "MS Excel":
-                                objReturn = "OleType=" + 5 + " OR OleType=" + 4;
-                                break;
-                            case "MS SQL Server":
-                                objReturn = "OleType=" + 3;
-                                break;
-                            case "MySQL":
-                                objReturn = "OleType=" + 6;
-                                break;
-                        }
+                        case AppSettings.csDatabaseTypeAccess:
+                            objReturn = "OleType=" + (int)DbConnections.ConnectionType.enuTypeAccess2007 + " OR OleType=" + (int)DbConnections.ConnectionType.enuTypeAccess97To2003;
+                            break;
+                        case AppSettings.csDatabaseTypeExcel:
+                            objReturn = "OleType=" + (int)DbConnections.ConnectionType.enuTypeExcel2007 + " OR OleType=" + (int)DbConnections.ConnectionType.enuTypeExcel97To2003;
+                            break;
+                        case AppSettings.csDatabaseTypeSQL:
+                            objReturn = "OleType=" + (int)DbConnections.ConnectionType.enuTypeMSSQLServer;
+                            break;
+                        case AppSettings.csDatabaseTypeMySQL:
+                            objReturn = "OleType=" + (int)DbConnections.ConnectionType.enuTypeMySQL;
+                            break;
                     }
                 }
                 return objReturn;
@@ -265,10 +261,10 @@ namespace VelviDor
         private void FillComboDataSource()
         {
             this.cmbDataSource.Properties.Items.Clear();
-            this.cmbDataSource.Properties.Items.Add("MS Access");
-            this.cmbDataSource.Properties.Items.Add("MS Excel");
-            this.cmbDataSource.Properties.Items.Add("MS SQL Server");
-            this.cmbDataSource.Properties.Items.Add("MySQL");
+            this.cmbDataSource.Properties.Items.Add(AppSettings.csDatabaseTypeAccess);
+            this.cmbDataSource.Properties.Items.Add(AppSettings.csDatabaseTypeExcel);
+            this.cmbDataSource.Properties.Items.Add(AppSettings.csDatabaseTypeSQL);
+            this.cmbDataSource.Properties.Items.Add(AppSettings.csDatabaseTypeMySQL);
         }
 
         /// <summary>
@@ -476,7 +472,7 @@ namespace VelviDor
                             continue;
                         }
                         // A GUID read from the file is carried into the rewritten line.
-                        string strLine = (( int )this.dtRecords.Rows[ i ][ "OleType" ]).ToString() + "#" + this.dtRecords.Rows[ i ][ "Description" ].ToString() + "#" + this.dtRecords.Rows[ i ][ "ParamString" ].ToString();
+                        string strLine = this.dtRecords.Rows[ i ][ "OleType" ].ToString() + "#" + this.dtRecords.Rows[ i ][ "Description" ].ToString() + "#" + this.dtRecords.Rows[ i ][ "ParamString" ].ToString();
                         if (this.dtRecords.Rows[ i ][ "GUID" ].ToString() != "")
                         {
                             strLine = strLine + "#" + this.dtRecords.Rows[ i ][ "GUID" ].ToString();

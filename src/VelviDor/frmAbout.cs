@@ -35,7 +35,7 @@ namespace VelviDor
             this.mclsAppSettings = clsX;
         }
 
-        private void frmConnections_Load(object sender, EventArgs e)
+        private void frmAbout_Load(object sender, EventArgs e)
         {
             this.mclsAppSettings.SetupForm(this);
 
@@ -49,11 +49,9 @@ namespace VelviDor
         /// </summary>
         private void txtEmail_Click(object sender, EventArgs e)
         {
-            string str = null;
             try
             {
-                str = "mailto:" + this.txtEmail.Text;
-                Process.Start(str);
+                Process.Start("mailto:" + this.txtEmail.Text);
             }
             catch (Exception)
             {
@@ -162,7 +160,7 @@ namespace VelviDor
             this.Name = "frmAbout";
             this.StartPosition = FormStartPosition.CenterScreen;
             this.Text = "VelviDor";
-            this.Load += new EventHandler(this.frmConnections_Load);
+            this.Load += new EventHandler(this.frmAbout_Load);
             this.ResumeLayout(false);
             this.PerformLayout();
         }

@@ -73,7 +73,7 @@ namespace VelviDor
 		}
 		public System.Version AppVersion
 		{
-			get{return System.Reflection.Assembly.GetExecutingAssembly().GetName().Version; ;}
+			get{return System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;}
 		}
 		public System.Drawing.Icon AppIconSmall
 		{
@@ -83,14 +83,9 @@ namespace VelviDor
 					Icon icoX = null;
 					try
 					{
-						Stream stmX = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("VelviDor.ZenlaVik.ico");
-						using (stmX)
+						using (Stream stmX = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("VelviDor.ZenlaVik.ico"))
 						{
-							StreamReader rdX = new StreamReader(stmX);
-							using (rdX)
-							{
-								icoX = new Icon(stmX);
-							}
+							icoX = new Icon(stmX);
 						}
 					}
 					catch (Exception ) {} // Exception können hier ignoriert werden -> wir verwenden einfach den Std.-Icon

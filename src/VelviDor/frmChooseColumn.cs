@@ -43,7 +43,7 @@ namespace VelviDor
             // <Leer> ist wichtig, damit Spalten abgewählt werden können.
             cmbFields.Properties.Items.Add("");
 
-            foreach (global::DevExpress.XtraPivotGrid.PivotGridField field in fieldCollection)
+            foreach (PivotGridField field in fieldCollection)
             {
                 cmbFields.Properties.Items.Add(new SDComBoxItem(field));
             }

@@ -6,7 +6,6 @@ using System.Data.Odbc;
 using System.Data.SqlClient;
 using MySql.Data.MySqlClient;
 using System.Data.OracleClient;
-using ZallaFen.DBConnection;
 
 
 namespace ZallaFen.DBConnection
@@ -16,12 +15,12 @@ namespace ZallaFen.DBConnection
 
 
 
-        private static DbConnectionStringBuilder m_builder(string ConnectionString)
+        private static DbConnectionStringBuilder GetConnectionStringBuilder(string ConnectionString)
         {
-            return m_builder(ConnectionString, false);
+            return GetConnectionStringBuilder(ConnectionString, false);
         }
 
-        private static DbConnectionStringBuilder m_builder(string ConnectionString, bool useOdbcRules)
+        private static DbConnectionStringBuilder GetConnectionStringBuilder(string ConnectionString, bool useOdbcRules)
         {
             DbConnectionStringBuilder b = new DbConnectionStringBuilder(useOdbcRules);
 
@@ -512,7 +511,7 @@ namespace ZallaFen.DBConnection
             string m_prov = "";
 
 
-            DbConnectionStringBuilder m_conbuilder = m_builder(connection);
+            DbConnectionStringBuilder m_conbuilder = GetConnectionStringBuilder(connection);
 
 
             if (m_conbuilder.ContainsKey("provider"))
@@ -539,7 +538,7 @@ namespace ZallaFen.DBConnection
             bool myRetVal = false;
             string m_prov = "MySQL";
 
-            DbConnectionStringBuilder m_conbuilder = m_builder(connection);
+            DbConnectionStringBuilder m_conbuilder = GetConnectionStringBuilder(connection);
 
 
             MySqlClientFactory dbfac = new MySqlClientFactory();
@@ -571,7 +570,7 @@ namespace ZallaFen.DBConnection
             string m_prov = "";
 
 
-            DbConnectionStringBuilder m_conbuilder = m_builder(connection);
+            DbConnectionStringBuilder m_conbuilder = GetConnectionStringBuilder(connection);
 
 
             if (m_conbuilder.ContainsKey("provider"))
@@ -610,7 +609,7 @@ namespace ZallaFen.DBConnection
             string m_prov = "";
 
 
-            DbConnectionStringBuilder m_conbuilder = m_builder(connection);
+            DbConnectionStringBuilder m_conbuilder = GetConnectionStringBuilder(connection);
 
 
             if (m_conbuilder.ContainsKey("data source"))
@@ -663,7 +662,7 @@ namespace ZallaFen.DBConnection
             string m_prov = "";
 
 
-            DbConnectionStringBuilder m_conbuilder = m_builder(connection);
+            DbConnectionStringBuilder m_conbuilder = GetConnectionStringBuilder(connection);
 
 
             if (m_conbuilder.ContainsKey("provider"))
@@ -1876,32 +1875,32 @@ namespace ZallaFen.DBConnection
         {
             string myRetVal = "";
             string connectionString = con.ConnectionString.ToUpper();
-            int myEnd = 0;
-            int myStart = 0;
+            int valueStart = 0;
+            int valueEnd = 0;
 
-            myEnd = connectionString.IndexOf("USER ID=");
-            if (myEnd == -1)
+            valueStart = connectionString.IndexOf("USER ID=");
+            if (valueStart == -1)
             {
                 if (connectionString.IndexOf("UID=") == -1)
                 {
                     return myRetVal;
                 }
-                myEnd = connectionString.IndexOf("UID=") + 4;
-                myStart = connectionString.IndexOf(";", myEnd - 4);
+                valueStart = connectionString.IndexOf("UID=") + 4;
+                valueEnd = connectionString.IndexOf(";", valueStart - 4);
             }
             else
             {
-                myEnd += 8;
-                myStart = connectionString.IndexOf(";", myEnd - 8);
+                valueStart += 8;
+                valueEnd = connectionString.IndexOf(";", valueStart - 8);
             }
 
-            if (myStart == -1)
+            if (valueEnd == -1)
             {
-                myRetVal = con.ConnectionString.Substring(myEnd);
+                myRetVal = con.ConnectionString.Substring(valueStart);
             }
             else
             {
-                myRetVal = con.ConnectionString.Substring(myEnd, myStart - myEnd);
+                myRetVal = con.ConnectionString.Substring(valueStart, valueEnd - valueStart);
             }
 
             return myRetVal;
@@ -1910,30 +1909,30 @@ namespace ZallaFen.DBConnection
         {
             string myRetVal = "";
             string connectionString = con.ConnectionString.ToUpper();
-            int myEnd = 0;
-            int myStart = 0;
+            int valueStart = 0;
+            int valueEnd = 0;
 
             if (connectionString.IndexOf("PASSWORD=") > -1 || connectionString.IndexOf("PWD=") > -1)
             {
-                myEnd = connectionString.IndexOf("PASSWORD=");
-                if (myEnd == -1)
+                valueStart = connectionString.IndexOf("PASSWORD=");
+                if (valueStart == -1)
                 {
-                    myEnd = connectionString.IndexOf("PWD=") + 4;
-                    myStart = connectionString.IndexOf(";", myEnd - 4);
+                    valueStart = connectionString.IndexOf("PWD=") + 4;
+                    valueEnd = connectionString.IndexOf(";", valueStart - 4);
                 }
                 else
                 {
-                    myEnd += 9;
-                    myStart = connectionString.IndexOf(";", myEnd - 9);
+                    valueStart += 9;
+                    valueEnd = connectionString.IndexOf(";", valueStart - 9);
                 }
 
-                if (myStart == -1)
+                if (valueEnd == -1)
                 {
-                    myRetVal = con.ConnectionString.Substring(myEnd);
+                    myRetVal = con.ConnectionString.Substring(valueStart);
                 }
                 else
                 {
-                    myRetVal = con.ConnectionString.Substring(myEnd, myStart - myEnd);
+                    myRetVal = con.ConnectionString.Substring(valueStart, valueEnd - valueStart);
                 }
             }
 
@@ -1944,26 +1943,26 @@ namespace ZallaFen.DBConnection
         {
             string myRetVal = "";
             string connectionString = con.ConnectionString.ToUpper();
-            int myEnd = 0;
-            int myStart = 0;
+            int valueStart = 0;
+            int valueEnd = 0;
 
             if (connectionString.IndexOf("SERVER=") > -1)
             {
-                myEnd = connectionString.IndexOf("SERVER=") + 7;
-                if (myEnd == -1)
+                valueStart = connectionString.IndexOf("SERVER=") + 7;
+                if (valueStart == -1)
                 {
                     return myRetVal;
                 }
 
-                myStart = connectionString.IndexOf(";", myEnd - 7);
+                valueEnd = connectionString.IndexOf(";", valueStart - 7);
 
-                if (myStart == -1)
+                if (valueEnd == -1)
                 {
-                    myRetVal = con.ConnectionString.Substring(myEnd);
+                    myRetVal = con.ConnectionString.Substring(valueStart);
                 }
                 else
                 {
-                    myRetVal = con.ConnectionString.Substring(myEnd, myStart - myEnd);
+                    myRetVal = con.ConnectionString.Substring(valueStart, valueEnd - valueStart);
                 }
 
             }

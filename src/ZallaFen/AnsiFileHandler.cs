@@ -130,13 +130,11 @@ namespace ZallaFen
 			#region constructor
 			public Writer(string path)
 			{
-				System.IO.FileInfo fil = new FileInfo(path);
 				FileStream fil2 = new FileStream(path, FileMode.Create, FileAccess.Write);
 				this.mBinWriter = new BinaryWriter(fil2);
 			}
 			public Writer(string path, FileMode mode)
 			{
-				System.IO.FileInfo fil = new FileInfo(path);
 				FileStream fil2 = new FileStream(path, mode, FileAccess.Write);
 				this.mBinWriter = new BinaryWriter(fil2);
 			}

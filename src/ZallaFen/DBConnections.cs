@@ -612,9 +612,7 @@ namespace ZallaFen
 				{
 					da.Fill(dtSet);
 				}
-				DataTable ret = dtSet.Tables[0].Copy(); 
-				dtSet = null;
-				return ret;
+				return dtSet.Tables[0].Copy();
 			}
 				
 			catch (System.Data.Common.DbException exDB)

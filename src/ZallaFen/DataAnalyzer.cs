@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Diagnostics;
 using Microsoft.Win32;
-using ZallaFen;
 
 namespace ZallaFen
 {
@@ -147,8 +146,6 @@ namespace ZallaFen
                                                 string sXMLConfigFile = "",
                                                 bool bKeepConfigFile=false)
 		{
-				string sContent = "";
-
 				//Header --
 				string sTmp = "ConnectionType=" + eConType.ToString() + Environment.NewLine;
 							
@@ -273,11 +270,8 @@ namespace ZallaFen
                 }
 
 				sTmp = sTmp + "XMLConfigFile=" + sXMLConfigFile;
-                
 
-				sContent = sTmp;
-				
-			return sContent;
+			return sTmp;
 		}
 
 		/// <summary>

@@ -63,8 +63,7 @@ namespace ZallaFen
 				{
 					throw new Exception("Item " + Fieldname + " not found !");
 				}
-				IniItem clsX = new IniItem();
-				clsX = this.marrIniValues[iNo] as IniItem;
+				IniItem clsX = this.marrIniValues[iNo] as IniItem;
 				oRetVal = clsX.Value;
 			}
 			catch(Exception exc)
@@ -106,10 +105,9 @@ namespace ZallaFen
 
 		private int GetItemIndex(string Fieldname)
 		{
-			IniItem clsX = new IniItem();
 			for (int i=0;i<this.marrIniValues.Count;i++)
 			{
-				clsX = this.marrIniValues[i] as IniItem;
+				IniItem clsX = this.marrIniValues[i] as IniItem;
 				if (clsX.Fieldname.ToLower() == Fieldname.ToLower())
 				{
 					return i;
@@ -186,8 +184,7 @@ namespace ZallaFen
 		{
 			if (ex != null)
 			{
-				enuExHandling iF = iFct;
-				switch (iF)
+				switch (iFct)
 				{
 					case enuExHandling.ExThrow:
 						throw new Exception(ex.Message,ex);
